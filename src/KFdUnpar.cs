@@ -67,8 +67,8 @@ namespace KFdUnparBD
         /// The contract requires a session, so a new channel starts a new server session that has
         /// no login yet. This rebuilds the channel from the stored endpoint values, then replays
         /// the last ProgramLogin input. A return of 1 is treated as a failed login and becomes a
-        /// COMException. ProgramLogin returns 0 on communication or timeout errors, so those do not
-        /// throw here.
+        /// COMException. ProgramLogin also returns 1 on communication or timeout errors, so those
+        /// throw here too.
         /// </summary>
         private void InicializaServer()
         {
@@ -352,13 +352,13 @@ namespace KFdUnparBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0; ;
+                return 1;
             }
             catch (Exception e)
             {
@@ -604,13 +604,14 @@ namespace KFdUnparBD
 
         /// <summary>
         /// The endpoint values are kept so InicializaServer can build a new channel after a fault.
-        /// Each call replaces the channel without closing the previous one.
+        /// Each call aborts the previous channel before replacing it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null) ((IClientChannel)com).Abort();
             // The returned channel is also cast to IClientChannel in Dispose, so the wrapper's
             // Channel must implement it.
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKFdUnparWCF>(valueA, valueB).Channel;
@@ -626,7 +627,7 @@ namespace KFdUnparBD
 
         /// <summary>
         /// A faulted WCF channel throws on Close, so it is aborted instead; any other state is
-        /// closed normally.
+        /// closed normally, and aborted if Close fails.
         /// </summary>
         public void Dispose()
         {
@@ -638,7 +639,14 @@ namespace KFdUnparBD
                 }
                 else
                 {
-                    ((IClientChannel)com).Close();
+                    try
+                    {
+                        ((IClientChannel)com).Close();
+                    }
+                    catch (Exception)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
                 }
             }
         }
