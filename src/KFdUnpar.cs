@@ -14,7 +14,7 @@ namespace KFdUnparBD
     [Guid("288BC564-EC05-4FFC-908B-D8203D3BB152")]
     public interface IKFdUnpar
     {
-        void Set_Appserver(string valueA, string valueB);       
+        void Set_Appserver(string pStServidor, string pStPuerto);       
 
         //Programas estandar
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
@@ -51,8 +51,8 @@ namespace KFdUnparBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
         #endregion
         /// <summary>
         /// Appended to timeout and communication errors in methods that do not retry, so the user
@@ -72,7 +72,7 @@ namespace KFdUnparBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -606,15 +606,15 @@ namespace KFdUnparBD
         /// The endpoint values are kept so InicializaServer can build a new channel after a fault.
         /// Each call aborts the previous channel before replacing it.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
 
             if (com != null) ((IClientChannel)com).Abort();
             // The returned channel is also cast to IClientChannel in Dispose, so the wrapper's
             // Channel must implement it.
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKFdUnparWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKFdUnparWCF>(pStServidor, pStPuerto).Channel;
 
         }
 
