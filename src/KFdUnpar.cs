@@ -125,8 +125,7 @@ namespace KFdUnparBD
             if (CommandText == null) CommandText = "";
             if (Params is DBNull) Params = "";
             object[] aPar1;
-            // After the DBNull check Params cannot be DBNull here, so only the array test decides.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 aPar1 = (object[])Params;
             else
             {
@@ -153,7 +152,7 @@ namespace KFdUnparBD
                 Params = "";
                 return result;
             }
-            catch (TimeoutException fe)
+            catch (TimeoutException e)
             {
                 InicializaServer();
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref aPar1, ref OwnerData);
@@ -502,8 +501,7 @@ namespace KFdUnparBD
             try
             {
                 object[] arrPar = (object[])pDataIN;
-                int intRetorno = com.GenerarRMT(arrPar);
-                return intRetorno;
+                return com.GenerarRMT(arrPar);
             }
             catch (FaultException e)
             {
